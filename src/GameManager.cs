@@ -108,9 +108,7 @@ public class GameManager : MonoBehaviour {
                     if (toppointheight >= line.transform.position.y) {
                         //hit line
                         int rnd = Random.Range(0, 8);
-                        // Range(0, 8) can return 2, which matches no branch and leaves the
-                        // previous text showing.
-                        if (rnd == 0)
+                        if (rnd == 0 || rnd == 2)
                             perfectText.SetText("Wow!");
                         else if (rnd == 1)
                             perfectText.SetText("Amazing!");
