@@ -38,7 +38,7 @@ namespace DG.Tweening {
 
         internal virtual void Apply(float t) { }
 
-        internal virtual void Restart() {
+        internal void Restart() {
             elapsed = 0;
         }
     }
@@ -125,12 +125,6 @@ namespace DG.Tweening {
                 index++;
             }
             return -1;
-        }
-
-        internal override void Restart() {
-            index = loop = 0;
-            foreach (Tween tween in steps.OfType<Tween>())
-                tween.Restart();
         }
     }
 
