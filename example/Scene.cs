@@ -180,9 +180,11 @@ public class Scene {
             screen.Add($"popup \"{missions.header.text}: {missions.mission.text}\"");
         if (game.perfectText.transform.localScale.x > 0)
             screen.Add($"praise \"{game.perfectText.text}\"");
-        Transform camera = Camera.main.transform, shape = GameObject.FindGameObjectsWithTag("object").LastOrDefault(o => o.GetComponent<ObjectScript>())?.transform;
+        Camera camera = Camera.main;
+        GameObject[] objects = GameObject.FindGameObjectsWithTag("object");
+        Transform shape = objects.LastOrDefault(o => o.GetComponent<ObjectScript>())?.transform;
         return string.Join(" | ", screen) + $"\n  height {game.heightCalculatorText.text} (marker {game.heightCalculator.transform.position.y:0.00}), "
-            + $"line {game.line.transform.position.y:0.00}, camera {camera.position.y:0.00} size {Camera.main.orthographicSize:0.00}, "
-            + $"objects {GameObject.FindGameObjectsWithTag("object").Length}" + (shape ? $", shape at {shape.position.x:0.00} {shape.position.y:0.00}" : "");
+            + $"line {game.line.transform.position.y:0.00}, camera {camera.transform.position.y:0.00} size {camera.orthographicSize:0.00}, "
+            + $"objects {objects.Length}" + (shape ? $", shape at {shape.position.x:0.00} {shape.position.y:0.00}" : "");
     }
 }

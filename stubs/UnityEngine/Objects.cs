@@ -258,8 +258,10 @@ namespace UnityEngine {
             Application.quit = false;
         }
 
+        static List<MonoBehaviour> behaviours => objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
+
         static void Send(string message) {
-            foreach (MonoBehaviour behaviour in objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
+            foreach (MonoBehaviour behaviour in behaviours)
                 if (behaviour.live)
                     behaviour.Call(message);
         }
@@ -272,7 +274,7 @@ namespace UnityEngine {
             if (!running)
                 return false;
             Time.time += Time.deltaTime;
-            foreach (MonoBehaviour behaviour in objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
+            foreach (MonoBehaviour behaviour in behaviours)
                 if (!behaviour.started && behaviour.live) {
                     behaviour.started = true;
                     behaviour.Call("Start");
