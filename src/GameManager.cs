@@ -135,8 +135,9 @@ public class GameManager : MonoBehaviour {
                         justHitLine = true;
                         heightCalculatorText.SetText(score.ToString());
                         // The one-second wait lets the effect play before the next shape appears.
-                        StartCoroutine(waitAndCreateObj(1f));
-                    } else { createObj(); }
+                        if (gameState == GameState.ingame)
+                            StartCoroutine(waitAndCreateObj(1f));
+                    } else if (gameState == GameState.ingame) { createObj(); }
 
                 }
             }
@@ -364,6 +365,7 @@ public class GameManager : MonoBehaviour {
         isMissionActive = true;
         gameState = GameState.ingame;
         waitingStart = false;
+        physicMat.friction = 0.9f;
         if (activeMissionData.slippery) {
             physicMat.friction = 0.3f;
         }

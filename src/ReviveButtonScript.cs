@@ -5,6 +5,7 @@ using TMPro;
 
 public class ReviveButtonScript : MonoBehaviour {
     public GameObject text;
+    Sequence closeSeq;
     /// <summary>
     /// Counts down from 5, one step per second of pulse, over six loops, then shrinks and hides
     /// itself.
@@ -24,7 +25,7 @@ public class ReviveButtonScript : MonoBehaviour {
         });
         seq.SetLoops(6);
 
-        Sequence closeSeq = DOTween.Sequence();
+        closeSeq = DOTween.Sequence();
         closeSeq.Append(seq);
         closeSeq.Append(transform.DOScale(0, 0.5f));
         closeSeq.AppendCallback(
@@ -38,7 +39,6 @@ public class ReviveButtonScript : MonoBehaviour {
 
     private void OnDisable() {
         gameObject.SetActive(false);
-        // This kills every running tween in the game, not only this button's.
-        DOTween.Clear();
+        closeSeq.Kill();
     }
 }

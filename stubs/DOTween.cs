@@ -38,6 +38,10 @@ namespace DG.Tweening {
 
         internal virtual void Apply(float t) { }
 
+        public void Kill() {
+            killed = true;
+        }
+
         internal void Restart() {
             elapsed = 0;
         }
@@ -148,7 +152,7 @@ namespace DG.Tweening {
 
         internal static void Update(float deltaTime) {
             foreach (Tween tween in playing.ToList())
-                if (!tween.dead && tween.Step(deltaTime) >= 0)
+                if (tween.dead || tween.Step(deltaTime) >= 0)
                     playing.Remove(tween);
         }
     }

@@ -61,12 +61,14 @@ public class ChallengeTests : SceneTest {
         Assert.Equal(friction, game.physicMat.friction);
     }
 
-    [Fact]
-    public void FreePlayPutsBackTheFrictionOfASlipperyChallenge() {
+    [Theory]
+    [InlineData("back", "start")]
+    [InlineData("challenge 1", "play")]
+    public void FreePlayOrAnotherChallengePutsBackTheFrictionOfASlipperyChallenge(string open, string play) {
         Run("missions", "challenge 9", "play", "wait 1", "drop 5");
         Until(() => missions.missionPopup.activeSelf);
         Assert.Equal(0.3f, game.physicMat.friction);
-        Run("close", "back", "start", "wait 1");
+        Run("close", open, play, "wait 1");
         Assert.Equal(0.9f, game.physicMat.friction);
     }
 
