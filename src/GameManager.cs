@@ -266,7 +266,6 @@ public class GameManager : MonoBehaviour {
         waitingStart = false;
         // Resets friction, which a slippery challenge may have lowered on the shared material
         // asset.
-        physicMat.friction = 0.9f;
         if (!isMissionActive || !activeMissionData.slippery) {
             physicMat.friction = 0.9f;
         }
